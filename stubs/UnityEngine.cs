@@ -79,7 +79,7 @@ namespace UnityEngine
 
         public void Translate(float x, float y, float z, Space relativeTo) => position += new Vector3(x, y, z);
 
-        /// <summary>Adds the angles: exact for a turn about one axis, as the car makes.</summary>
+        /// <summary>Adds the angles: exact for turns about the vertical axis of a level object, as the car makes.</summary>
         public void Rotate(float x, float y, float z) => eulerAngles = angles + new Vector3(x, y, z);
 
         public void LookAt(Transform target)
