@@ -40,11 +40,11 @@ public class PlayerControl : MonoBehaviour
         // 0.444, so the button groups move 2.22 units. Screens narrower than that move them
         // inward.
         float ratioDiff = (float)Screen.width / (float)Screen.height - 1.333334f;
-        float horDiahragm = ratioDiff * 5;
+        float horizontalShift = ratioDiff * 5;
 
         // The left group moves left and the gas group moves right by the same amount.
-        leftButton.parent.Translate(-horDiahragm, 0, 0, Space.World);
-        gasButton.parent.Translate(horDiahragm, 0, 0, Space.World);
+        leftButton.parent.Translate(-horizontalShift, 0, 0, Space.World);
+        gasButton.parent.Translate(horizontalShift, 0, 0, Space.World);
     }
 
     public void ExternalControl (string item)
