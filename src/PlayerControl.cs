@@ -39,7 +39,7 @@ public class PlayerControl : MonoBehaviour
         // Screen aspect minus 1.333334, times 5. For example, 1920x1080 gives 1.778 - 1.333 =
         // 0.444, so the button groups move 2.22 units. Screens narrower than that move them
         // inward.
-        float ratioDiff = (float)Screen.width / (float)Screen.height - 1.333334f;
+        float ratioDiff = (float)Screen.width / Screen.height - 1.333334f;
         float horizontalShift = ratioDiff * 5;
 
         // The left group moves left and the gas group moves right by the same amount.
